@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 
 namespace Fentevan.Model
 {
@@ -53,5 +54,23 @@ namespace Fentevan.Model
         /// Key used by CacheCollection to drop duplicate items.
         /// </summary>
         Int64 Id { get; }
+    }
+
+    /// <summary>
+    /// 模型基类: an Id for CacheCollection, and change notification for bindings.
+    /// </summary>
+    public abstract class BaseModel : IObjectIdentifier, INotifyPropertyChanged
+    {
+        public abstract Int64 Id { get; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void NotifyPropertyChanged(String propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
     }
 }

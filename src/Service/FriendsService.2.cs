@@ -6,7 +6,7 @@ using Fentevan.Model;
 
 namespace Fentevan.Service
 {
-    public class FriendsService : FentevanService
+    public partial class FriendsService : FentevanService
     {
         /// <summary>
         /// page is static and shared by every caller, so two friend lists loading at once advance
@@ -14,8 +14,6 @@ namespace Fentevan.Service
         /// </summary>
         private static int page = 1;
         private static int count = 20;
-        private static FriendsService service = new FriendsService();
-        private FriendsService() { }
 
         /// <summary>
         /// 获取好友列表

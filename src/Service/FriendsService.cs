@@ -13,7 +13,7 @@ namespace Fentevan.Service
     /// Every request pairs StartRequest with an EndRequest in its callback, which keeps the shared
     /// busy state balanced.
     /// </summary>
-    public class FriendsService : FentevanService
+    public partial class FriendsService : FentevanService
     {
 
         #region singleton service instance
@@ -31,41 +31,6 @@ namespace Fentevan.Service
         /// callback is the one passed to HandleResult.
         /// </summary>
         private static Action<string> FillInFriendsList;
-
-        /// <summary>
-        /// Using friends.getFriends to load friends list
-        /// </summary>
-        public static void GetFriends(ObservableCollection<FriendModel> friendList, RequestType type)
-        {
-            StartRequest();
-            var parameters = new Dictionary<string, string>();
-            parameters.Add("method", "friends.getFriends");
-            SendRequest(service, parameters, delegate(string result)
-            {
-                FillInFriendsList = delegate(string result_data)
-                {
-                    var friends = (from friend in XDocument.Parse(result_data).Descendants("user")
-                                  select new FriendModel()
-                                  {
-                                      Name = (string)friend.Element("name"),
-                                      TinyUrlHead = (string)friend.Element("tinyurl"),
-                                      Id = (long)friend.Element("id")
-                                  });
-                    
-                    // GetInit and GetNew replace the list; other request types append to it.
-                    if (type == RequestType.GetInit || type == RequestType.GetNew)
-                    {
-                        friendList.Clear();
-                    }
-                    // The LINQ query is deferred, so the XML is parsed only at this point. A
-                    // missing id element makes the (long) cast throw here.
-                    ObservableCollectionExtension.AddRange(friendList, friends);
-                    EndRequest();
-                };
-
-                HandleResult(result, FillInFriendsList);
-            });
-        }
 
         public static void AddFriends(long id)
         {

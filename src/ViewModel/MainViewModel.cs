@@ -19,6 +19,15 @@ namespace Fentevan.ViewModel
             private set;
         }
 
+        /// <summary>
+        /// 当前登录用户, filled in place by UsersService.GetLoginUserInfo.
+        /// </summary>
+        public UserModel LoginUser
+        {
+            get;
+            private set;
+        }
+
         public MainViewModel()
         {
             // Creating the main view model turns caching on, which overrides any value restored
@@ -26,6 +35,7 @@ namespace Fentevan.ViewModel
             Settings.CacheEnabled = true;
             NewsList = new NewsCollection();
             FriendList = new ObservableCollection<FriendModel>();
+            LoginUser = new UserModel();
         }
 
         /// <summary>
