@@ -49,7 +49,7 @@ namespace Fentevan
             {
                 XElement element = XElement.Parse(str);
                 accessToken = element.GetValue<string>("AccessToken");
-                CacheEnabled = element.GetValue<string>("CacheEnabled") == "True";
+                CacheEnabled = (bool)element.Element("CacheEnabled");
                 ApiUrl = element.GetValue<string>("ApiUrl");
             });
         }

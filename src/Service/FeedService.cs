@@ -76,8 +76,6 @@ namespace Fentevan.Service
         /// <param name="count">每页的数量</param>
         public static void GetComment(NewsModel news,int page = 1, int count = 20)
         {
-            // For feed types with no comment method the default case returns after StartRequest
-            // without a matching EndRequest.
             StartRequest();
 
             var parms = new Dictionary<string, string>();
@@ -104,6 +102,8 @@ namespace Fentevan.Service
                     parms.Add("user_id", news.ActorId);
                     break;
                 default:
+                    // A feed type with no comment method sends nothing.
+                    EndRequest();
                     return;
             }
             parms.Add("page", page.ToString());
