@@ -11,8 +11,8 @@ namespace Fentevan.ViewModel
 
         public CommentViewModel(CommentModel model)
         {
-            // Comment is not assigned here, and the text is computed once, so it does not advance
-            // while the page stays open.
+            Comment = model;
+            // The text is computed once, so it does not advance while the page stays open.
             Time = Helpers.GetFriendlyTime(model.Time);
         }
     }

@@ -200,5 +200,20 @@ namespace Fentevan.Tests
             Assert.True(Settings.CacheEnabled);
             Assert.Equal(address, Settings.ApiUrl);
         }
+
+        [Fact]
+        public void GetBlog_FillsBlogViewModelFromSharedItem()
+        {
+            var media = LoadFeed().Single(n => n.News.FeedType == FeedType.ShareBlog).News.MediaList[0];
+            var viewModel = new BlogViewModel();
+            BlogService.GetBlog(viewModel, media.MediaId, media.OwnerId);
+            Pump();
+
+            Assert.Equal(9001, viewModel.Id);
+            Assert.Equal("韩梅梅", viewModel.Blog.Name);
+            Assert.Equal("今天读完了一本书。", viewModel.Blog.Content);
+            Assert.Equal(Privacy.Everyone, viewModel.Blog.Visable);
+            Assert.Equal(42, viewModel.Blog.ViewCount);
+        }
     }
 }
