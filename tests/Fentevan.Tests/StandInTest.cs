@@ -19,7 +19,7 @@ namespace Fentevan.Tests
     /// </summary>
     public abstract class StandInTest : IDisposable
     {
-        private readonly UiDispatcher dispatcher = new UiDispatcher();
+        private readonly UiDispatcher dispatcher = new TestDispatcher();
         private readonly RenrenServer server;
 
         protected StandInTest()
@@ -49,6 +49,26 @@ namespace Fentevan.Tests
         protected void StopServer()
         {
             server.Stop();
+        }
+
+        /// <summary>
+        /// xunit wraps this thread's context and posts its own continuation to it after the test
+        /// has stopped pumping; the app posts nothing while the services are idle, so what comes
+        /// then runs on the thread pool.
+        /// </summary>
+        private class TestDispatcher : UiDispatcher
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (FentevanService.State == ServiceState.Idle)
+                {
+                    ThreadPool.QueueUserWorkItem(_ => d(state));
+                }
+                else
+                {
+                    base.Post(d, state);
+                }
+            }
         }
 
         public void Dispose()
