@@ -178,8 +178,8 @@ namespace Fentevan
         }
 
         /// <summary>
-        /// Watches the offset each tick after a flick; once it stops at the bottom, the next page
-        /// is loaded.
+        /// Watches the offset each frame after a flick until it stops; if it stops at the bottom,
+        /// the next page is loaded.
         /// </summary>
         private void ScrollViewer_ManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
@@ -190,11 +190,11 @@ namespace Fentevan
             timer.Tick += (timerSender, timerArgs) =>
                 {
                     double curOffset = scrollViewer.VerticalOffset;
-                    if (curOffset == lastOffset && curOffset == scrollViewer.ScrollableHeight)
+                    if (curOffset == lastOffset)
                     {
                         // Skips the load while another request is busy, so a list is never fetched
                         // twice at once.
-                        if (FentevanService.State == ServiceState.Idle)
+                        if (curOffset == scrollViewer.ScrollableHeight && FentevanService.State == ServiceState.Idle)
                         {
                             if (scrollViewer.Name == "NewsfeedScrollViewer")
                             {
@@ -214,7 +214,7 @@ namespace Fentevan
                     }
                 };
 
-            timer.Interval = new TimeSpan(1 * 10000 / 60);
+            timer.Interval = new TimeSpan(TimeSpan.TicksPerSecond / 60);
             timer.Start();
         }
     }

@@ -96,9 +96,8 @@ namespace Fentevan
                 }
             };
 
-            // TimeSpan ticks are 100 ns, so 10000/60 is about 0.017 ms. That is far shorter than a
-            // frame, so the pace follows the dispatcher rather than this interval.
-            timer.Interval = new TimeSpan(10000 / frameRate);
+            // One step per frame.
+            timer.Interval = new TimeSpan(TimeSpan.TicksPerSecond / frameRate);
             timer.Start();
         }
 
