@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Fentevan.Model;
 using System.Collections.ObjectModel;
-using System;
 using System.Xml.Linq;
 using System.Linq;
 using Microsoft.Phone.Net.NetworkInformation;
@@ -26,12 +25,6 @@ namespace Fentevan.Service
         #endregion
 
 
-        /// <summary>
-        /// A shared static field that each call overwrites. Only the delegate assigned inside the
-        /// callback is the one passed to HandleResult.
-        /// </summary>
-        private static Action<string> FillInFriendsList;
-
         public static void AddFriends(long id)
         {
             StartRequest();
@@ -40,12 +33,10 @@ namespace Fentevan.Service
             parameters.Add("tid", id.ToString());
             SendRequest(service, parameters, delegate(string result)
             {
-                FillInFriendsList = delegate(string result_data)
+                HandleResult(result, delegate(string result_data)
                 {
                     EndRequest();
-                };
-
-                HandleResult(result, FillInFriendsList);
+                });
             });
         }
 
@@ -57,12 +48,10 @@ namespace Fentevan.Service
             parameters.Add("tid", id.ToString());
             SendRequest(service, parameters, delegate(string result)
             {
-                FillInFriendsList = delegate(string result_data)
+                HandleResult(result, delegate(string result_data)
                 {
                     EndRequest();
-                };
-
-                HandleResult(result, FillInFriendsList);
+                });
             });
         }
     }
