@@ -4,7 +4,6 @@ using Fentevan.Model;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using System.Linq;
-using Microsoft.Phone.Net.NetworkInformation;
 
 namespace Fentevan.Service
 {

@@ -1,5 +1,5 @@
 // Stand-in for the phone's Silverlight runtime: only the Microsoft.Phone.* and System.Windows.*
-// types that the compiled files of src/ call, and the namespaces that they name in `using`.
+// types that the compiled files of src/ call.
 using System;
 
 namespace System.Windows
@@ -9,22 +9,6 @@ namespace System.Windows
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
-}
-
-namespace System.Windows.Controls
-{
-}
-
-namespace System.Windows.Ink
-{
-}
-
-namespace System.Windows.Media.Animation
-{
-}
-
-namespace Microsoft.Phone.Net.NetworkInformation
-{
 }
 
 namespace Microsoft.Phone.Controls
