@@ -47,14 +47,12 @@ namespace Fentevan
         /// <returns></returns>
         public static DateTime GetTime(this XElement element, XName name)
         {
-            // This call's result is discarded.
-            TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
-            DateTime utcTime = DateTime.Parse(element.GetValue<string>( name));
+            DateTime serverTime = DateTime.Parse(element.GetValue<string>( name));
             // The server time is taken as UTC+8: subtracting 8 hours gives UTC and the device
             // offset is then added. For example, 20:00 in the reply on a device at UTC+1 shows as
             // 13:00.
-            DateTime hereTime = utcTime + new TimeSpan(-8, 0, 0);
-            return hereTime + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+            DateTime utcTime = serverTime + new TimeSpan(-8, 0, 0);
+            return utcTime + TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
         }
 
         /// <summary>
