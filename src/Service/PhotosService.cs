@@ -47,7 +47,7 @@ namespace Fentevan.Service
                         photo.UrlLarge = element.Element(ns + "url_large").Value;
 
                         photo.Caption = element.GetValue<string>( ns + "caption");
-                        photo.Time = element.GetValue<string>(ns + "time"); ;
+                        photo.Time = element.GetValue<string>(ns + "time");
                         photo.ViewCount = element.GetValue<string>(ns + "view_count");
                         photo.CommentCount = element.GetValue<string>(ns + "comment_count");
 
