@@ -39,7 +39,7 @@ namespace Fentevan.Model
         /// <summary>
         /// 链接
         /// </summary>
-        public string Herf { get; set; }
+        public string Href { get; set; }
 
         /// <summary>
         /// 发布者姓名
